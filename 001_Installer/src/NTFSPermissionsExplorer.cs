@@ -92,6 +92,7 @@ namespace Installer {
                 MessageBox.Show("Error UnRegistering Dll");
                 close.Visible = true;
             }
+            unInst.removeFiles();
             close.Visible = true;
         }
 

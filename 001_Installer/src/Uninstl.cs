@@ -5,6 +5,7 @@ using System.Security.Principal;
 using System.Windows;
 using System.Windows.Forms;
 using System.DirectoryServices.AccountManagement;
+using System.IO;
 namespace Installer {
     /// <summary>
     /// Uninstalls the component. The utility's output is logged to the form passed in.
@@ -40,6 +41,8 @@ namespace Installer {
 
         public void removeFiles()
         {
+            // Deletes the copy that Instr.WriteFile wrote into the system folder.
+            File.Delete(Environment.GetFolderPath(Environment.SpecialFolder.System).ToString() + "\\NTFSPermissionsExplorer.dll");
         }
     }
 }

@@ -101,7 +101,7 @@ namespace Microsoft.ManagementConsole {
                     same = false;
                 }
             } catch (PermissionsException) {
-                return same;
+                return false;
             }//catch
 
             return same;

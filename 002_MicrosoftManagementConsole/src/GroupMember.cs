@@ -32,12 +32,9 @@ namespace Microsoft.ManagementConsole{
 			ArrayList inRoot = new ArrayList();
 				
 				
-				// Spaces are removed from the key before the cache lookup, so "A B" and "AB" share
-				// one entry.
-				Group = Group.Replace(" ", "");
 				if(!seen.Contains(Group)){	
-					// The results of queryUsersMemebers and queryGroupMemebers are combined; only
-					// the first one stores its result in the cache on success.
+					// The results of queryUsersMemebers and queryGroupMemebers are combined; each
+					// caches its complete list, and where both find the name the first one's stays.
 					inRoot.AddRange(queryUsersMemebers(Group));
 					inRoot.AddRange(queryGroupMemebers(Group));
 				}else{
@@ -187,11 +184,10 @@ namespace Microsoft.ManagementConsole{
 			            retGroups.Add(group.Name);
 					}	
 				}catch{
-					// Cached here only when enumeration fails partway, so the partial list is
-					// stored.
-					seen.Add(inGroup);
-					groupMapping.Add(inGroup, retGroups);
 				}
+				// Cached once the list is complete.
+				seen.Add(inGroup);
+				groupMapping.Add(inGroup, retGroups);
 			}catch{}
 			return retGroups;
 		}
@@ -257,10 +253,10 @@ namespace Microsoft.ManagementConsole{
 				ManagementObjectSearcher search = new  ManagementObjectSearcher(query);
 				foreach (ManagementObject computerSystemInstance in search.Get())
 				{
-					// The workgroup property is read only when the machine is part of a domain;
+					// The domain property is read only when the machine is part of a domain;
 					// otherwise "" is returned.
 					if((bool)computerSystemInstance["partofdomain"]){
-						domain = (string)computerSystemInstance["workgroup"];
+						domain = (string)computerSystemInstance["domain"];
 						}
 				}
 				return domain;

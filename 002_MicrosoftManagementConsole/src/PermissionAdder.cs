@@ -27,8 +27,9 @@ namespace Microsoft.ManagementConsole
                                          string dir,
                                          string name)
         {
-            // Clear Added permissions if any are stored in the global variable
+            // Clear Added and denied permissions if any are stored in the global variables
             addedPermissions.Clear();
+            permissionsToRemove.Clear();
             // Enum.Format with "g" on a [Flags] enum gives comma-separated names, for example
             // 0x00000021 gives "FileReadData, FileExecute"; spaces are stripped so Split yields
             // bare names.
@@ -77,8 +78,6 @@ namespace Microsoft.ManagementConsole
                     }
                     else
                     {
-                        // permissionsToRemove is never cleared between calls, so denials from
-                        // earlier calls are also subtracted from later results.
                         permissionsToRemove.AddRange(ba);
                     }
                 }

@@ -50,13 +50,16 @@ public class ResolveSID{
 	public string getName(string inSid, string dir){
 		string simple;
 		bool error = false;
-		// For types 1 and 2 a SID that cannot be translated throws out of this method, since there
-		// is no catch here.
+		// For types 1 and 2 a SID that cannot be translated is returned as it is.
 		if(typeUsed == 1 || typeUsed == 2){
+			try{
 			SecurityIdentifier sid = new SecurityIdentifier(inSid);
 			NTAccount ntAccount = (NTAccount)sid.Translate(typeof(NTAccount));
 			simple = ntAccount.Value.ToString();
 			return simple;
+			}catch{
+				return inSid;
+			}
 		}
 		try{
 			SecurityIdentifier sid = new SecurityIdentifier(inSid);

@@ -371,33 +371,39 @@ namespace Microsoft.ManagementConsole{
 		private List<FileSystemAccessRule> ProcessAcl(AuthorizationRuleCollection acl)
 		{
 			List<FileSystemAccessRule> outList = new List<FileSystemAccessRule>();
+			List<FileSystemAccessRule> merged = new List<FileSystemAccessRule>();
 			
 			foreach(FileSystemAccessRule aclRule in acl)
 			{
+				// A rule already merged into an earlier row adds no row of its own.
+				if(merged.Contains(aclRule))
+					continue;
 				bool foundMatch = false;
-				// The inner loop also compares a rule with itself, so every rule adds at least one
-				// combined entry and duplicates add more; foundMatch is therefore always set.
+				PropagationFlags f = PropagationFlags.None;
+				InheritanceFlags i = InheritanceFlags.None;
+				// The inner loop also meets the rule itself, so the flags of every alike rule are
+				// combined into one row.
 				foreach(FileSystemAccessRule r in acl)
 				{
 					if(r.IdentityReference == aclRule.IdentityReference &&
 					   r.AccessControlType == aclRule.AccessControlType &&
 					   r.FileSystemRights == aclRule.FileSystemRights)
 					{
-						foundMatch = true;
-						PropagationFlags f = r.PropagationFlags | aclRule.PropagationFlags;
-						InheritanceFlags i = r.InheritanceFlags | aclRule.InheritanceFlags;
-						
-						try{
-							// Rebuilding from the identity name can throw when the name does not
-							// resolve, and such rules are dropped silently.
-							FileSystemAccessRule combined = new FileSystemAccessRule(aclRule.IdentityReference.ToString(),
-							                                                         aclRule.FileSystemRights,i,f,
-							                                                         aclRule.AccessControlType);
-							outList.Add(combined);
-						}catch{
-							
-						}
+						merged.Add(r);
+						f |= r.PropagationFlags;
+						i |= r.InheritanceFlags;
 					}
+				}
+				try{
+					// Rebuilding from the identity name can throw when the name does not
+					// resolve; such a rule is then kept as it is.
+					FileSystemAccessRule combined = new FileSystemAccessRule(aclRule.IdentityReference.ToString(),
+					                                                         aclRule.FileSystemRights,i,f,
+					                                                         aclRule.AccessControlType);
+					outList.Add(combined);
+					foundMatch = true;
+				}catch{
+					
 				}
 				if(!foundMatch)
 					outList.Add(aclRule);

@@ -1,0 +1,54 @@
+// Stand-in for the .NET Framework's InstallUtil.exe, run by stubs/cmd for the installer: loads the
+// assembly named in its arguments and runs each public Installer class that carries
+// [RunInstaller(true)]: Install then Commit, or Uninstall where /uninstall is given. It prints each
+// phase and the result; the exit code is 0 on success.
+using System;
+using System.Collections;
+using System.ComponentModel;
+using System.Configuration.Install;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+
+static class InstallUtil
+{
+    static int Main(string[] args)
+    {
+        bool uninstall = args.Any(a => a == "/uninstall" || a == "/u");
+        string path = Path.GetFullPath(args.First(a => a != "/uninstall" && a != "/u").Replace('\\', Path.DirectorySeparatorChar));
+        Console.WriteLine("Running " + (uninstall ? "an uninstallation" : "a transacted installation") + " of " + path + ".");
+        try
+        {
+            foreach (Type type in Assembly.LoadFrom(path).GetExportedTypes())
+            {
+                RunInstallerAttribute run = (RunInstallerAttribute)Attribute.GetCustomAttribute(type, typeof(RunInstallerAttribute));
+                if (type.IsAbstract || !type.IsSubclassOf(typeof(Installer)) || run == null || !run.RunInstaller) continue;
+                Installer installer = (Installer)Activator.CreateInstance(type);
+                installer.Context = new InstallContext(null, args);
+                Hashtable state = new Hashtable();
+                if (uninstall)
+                {
+                    Console.WriteLine("Beginning the Uninstall phase of " + type.FullName + ".");
+                    installer.Uninstall(state);
+                    Console.WriteLine("The Uninstall phase completed successfully.");
+                }
+                else
+                {
+                    Console.WriteLine("Beginning the Install phase of " + type.FullName + ".");
+                    installer.Install(state);
+                    Console.WriteLine("The Install phase completed successfully, and the Commit phase is beginning.");
+                    installer.Commit(state);
+                    Console.WriteLine("The Commit phase completed successfully.");
+                }
+            }
+        }
+        catch (Exception e)
+        {
+            Console.WriteLine("An exception occurred: " + e.GetBaseException().Message);
+            Console.WriteLine("The " + (uninstall ? "uninstall" : "install") + " has failed.");
+            return 1;
+        }
+        Console.WriteLine("The " + (uninstall ? "uninstall" : "transacted install") + " has completed.");
+        return 0;
+    }
+}
