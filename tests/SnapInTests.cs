@@ -137,32 +137,19 @@ namespace Tests
             Assert.Contains(account, window[0]);
         }
 
-        [Fact]
-        public void MembersListsTheGroupsMembersOrSaysThereAreNone()
+        [Theory]
+        [InlineData("Members", "Members of : \n", "This Group/User does not have any members")]
+        [InlineData("Member Of", "The Group : \n", "This Group/User is not a member of any other group(s)")]
+        public void MembershipWindowsListTheNamesOrSayThereAreNone(string action, string heading, string none)
         {
             ResultsList list = Selected(Drive(), account);
-            list.DoSelectionAction(Find(list.SelectionData.ActionsPaneItems, "Members"));
+            list.DoSelectionAction(Find(list.SelectionData.ActionsPaneItems, action));
             string[] window = Dialogs.Close<Members>().Single();
-            Assert.Equal("Members of : \n" + account, window[0]);
+            Assert.StartsWith(heading + account, window[0]);
             Assert.Contains("root", window.Skip(1));
 
-            list = Selected(Drive(), "nohost\\no-such-group");
-            Assert.Equal(new[] { "This Group/User does not have any members" },
-                Dialogs.Answer(() => list.DoSelectionAction(Find(list.SelectionData.ActionsPaneItems, "Members"))));
-        }
-
-        [Fact]
-        public void MemberOfListsTheAccountsGroupsOrSaysThereAreNone()
-        {
-            ResultsList list = Selected(Drive(), account);
-            list.DoSelectionAction(Find(list.SelectionData.ActionsPaneItems, "Member Of"));
-            string[] window = Dialogs.Close<Members>().Single();
-            Assert.StartsWith("The Group : \n" + account, window[0]);
-            Assert.Contains("root", window.Skip(1));
-
-            list = Selected(Drive(), "nohost\\no-such-user");
-            Assert.Equal(new[] { "This Group/User is not a member of any other group(s)" },
-                Dialogs.Answer(() => list.DoSelectionAction(Find(list.SelectionData.ActionsPaneItems, "Member Of"))));
+            list = Selected(Drive(), "nohost\\no-such-name");
+            Assert.Equal(new[] { none }, Dialogs.Answer(() => list.DoSelectionAction(Find(list.SelectionData.ActionsPaneItems, action))));
         }
 
         [Fact]

@@ -53,10 +53,10 @@ public class ResolveSID{
 		// For types 1 and 2 a SID that cannot be translated is returned as it is.
 		if(typeUsed == 1 || typeUsed == 2){
 			try{
-			SecurityIdentifier sid = new SecurityIdentifier(inSid);
-			NTAccount ntAccount = (NTAccount)sid.Translate(typeof(NTAccount));
-			simple = ntAccount.Value.ToString();
-			return simple;
+				SecurityIdentifier sid = new SecurityIdentifier(inSid);
+				NTAccount ntAccount = (NTAccount)sid.Translate(typeof(NTAccount));
+				simple = ntAccount.Value.ToString();
+				return simple;
 			}catch{
 				return inSid;
 			}
