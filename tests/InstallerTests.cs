@@ -71,7 +71,7 @@ namespace Tests
                 Assert.Equal("/NTFSPermissionsExplorer.dll", key.GetValue("ApplicationBase"));
             }
             Assert.Contains("Registered snap-in \"NTFS Permissions Explorer\"", Get("output").Text);
-            Assert.Contains("The transacted install has completed.", Get("output").Text);
+            Assert.Contains("Install finished", Get("output").Text);
             Assert.True(Get("close").Visible);
         }
 
@@ -87,6 +87,7 @@ namespace Tests
             Assert.Null(Registry.LocalMachine.OpenSubKey(SnapInKey));
             Assert.Contains("Removed snap-in \"NTFS Permissions Explorer\"", Get("output").Text);
             Assert.DoesNotContain("Registered", Get("output").Text);
+            Assert.Contains("Uninstall finished", Get("output").Text);
             Assert.True(Get("close").Visible);
         }
 

@@ -133,6 +133,8 @@ namespace Tests
             Assert.Equal(1, Local.typeUsed);
             Assert.Equal("Everyone", Local.getName("S-1-1-0", "dir"));
             Assert.Equal(Unnamed, Local.getName(Unnamed, "dir"));
+            // Type 3 asks the UNC host over WMI, which cannot read the descriptor here.
+            Assert.Equal(Unnamed, new ResolveSID("pc", "pc", "localhost").getName(Unnamed, @"\\localhost\share\a"));
             Assert.Equal(@"\a\b", Local.appendDir(@"\\server\share\a\b".Split('\\')));
             Assert.Equal("", Local.appendDir(@"\\server\share".Split('\\')));
         }

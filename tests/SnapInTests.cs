@@ -90,7 +90,7 @@ namespace Tests
         public void ExpandingAFolderAddsOneChildPerSubfolderWithBothViews()
         {
             ScopeNode drive = Drive();
-            drive.Expand();
+            drive.DoExpand();
             Assert.True(snapIn.RunInvoked(TimeSpan.FromSeconds(10)));
             Assert.Equal(new[] { Path.Combine(root, "a"), Path.Combine(root, "b") }, drive.Children.Select(c => c.DisplayName).OrderBy(n => n));
             foreach (ScopeNode child in drive.Children)
@@ -101,16 +101,21 @@ namespace Tests
             }
         }
 
+        // On a UNC node the view asks WMI for the domain first; MONO_IOMAP maps \\tmp\x to /tmp/x.
         [Fact]
         public void PermissionsListOfAnUnreadableFolderShowsTheErrorView()
         {
-            ScopeNode drive = Drive();
-            ResultsList list = (ResultsList)View.Open(drive, drive.ViewDescriptions[0]);
-            Assert.Equal(9, list.Columns.Count);
-            ViewDescription error = drive.ViewDescriptions.Single();
-            Assert.Equal("Exception type : PlatformNotSupportedException", error.DisplayName);
-            Assert.Equal(typeof(ErrorView), error.ViewType);
-            Assert.Same(drive, snapIn.SelectedScopeNode);
+            ScopeNode unc = Child(snapIn.RootNode, "UNC");
+            Dialogs.Answer(() => unc.DoAction((Action)unc.ActionsPaneItems[0]), "\\\\" + root.TrimStart('/').Replace('/', '\\'));
+            foreach (ScopeNode node in new[] { Drive(), unc.Children.Single() })
+            {
+                ResultsList list = (ResultsList)View.Open(node, node.ViewDescriptions[0]);
+                Assert.Equal(9, list.Columns.Count);
+                ViewDescription error = node.ViewDescriptions.Single();
+                Assert.Equal("Exception type : PlatformNotSupportedException", error.DisplayName);
+                Assert.Equal(typeof(ErrorView), error.ViewType);
+                Assert.Same(node, snapIn.SelectedScopeNode);
+            }
         }
 
         [Fact]
@@ -156,7 +161,7 @@ namespace Tests
         public void SearchesAddTheFolderAndGroupUnderSearch()
         {
             ScopeNode drive = Drive();
-            drive.Expand();
+            drive.DoExpand();
             snapIn.RunInvoked(TimeSpan.FromSeconds(10));
             string folder = Path.Combine(root, "a");
             ResultsList list = Selected(Child(drive, folder), account);

@@ -54,7 +54,7 @@ static class MmcHost
                     ScopeNode node = Node(words[1]);
                     if (expanded.Add(node))
                     {
-                        node.Expand();
+                        node.DoExpand();
                         snapIn.RunInvoked(TimeSpan.FromSeconds(5));
                     }
                     foreach (ScopeNode child in node.Children) Console.WriteLine("[" + Number(child) + "] " + child.DisplayName);

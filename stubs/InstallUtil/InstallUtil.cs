@@ -16,7 +16,8 @@ static class InstallUtil
     {
         bool uninstall = args.Any(a => a == "/uninstall" || a == "/u");
         string path = Path.GetFullPath(args.First(a => a != "/uninstall" && a != "/u").Replace('\\', Path.DirectorySeparatorChar));
-        Console.WriteLine("Running " + (uninstall ? "an uninstallation" : "a transacted installation") + " of " + path + ".");
+        string job = uninstall ? "Uninstall" : "Install";
+        Console.WriteLine("InstallUtil stand-in: " + job + " " + path);
         try
         {
             foreach (Type type in Assembly.LoadFrom(path).GetExportedTypes())
@@ -28,27 +29,24 @@ static class InstallUtil
                 Hashtable state = new Hashtable();
                 if (uninstall)
                 {
-                    Console.WriteLine("Beginning the Uninstall phase of " + type.FullName + ".");
                     installer.Uninstall(state);
-                    Console.WriteLine("The Uninstall phase completed successfully.");
+                    Console.WriteLine(type.FullName + ": Uninstall done");
                 }
                 else
                 {
-                    Console.WriteLine("Beginning the Install phase of " + type.FullName + ".");
                     installer.Install(state);
-                    Console.WriteLine("The Install phase completed successfully, and the Commit phase is beginning.");
+                    Console.WriteLine(type.FullName + ": Install done");
                     installer.Commit(state);
-                    Console.WriteLine("The Commit phase completed successfully.");
+                    Console.WriteLine(type.FullName + ": Commit done");
                 }
             }
         }
         catch (Exception e)
         {
-            Console.WriteLine("An exception occurred: " + e.GetBaseException().Message);
-            Console.WriteLine("The " + (uninstall ? "uninstall" : "install") + " has failed.");
+            Console.WriteLine(job + " failed: " + e.GetBaseException().Message);
             return 1;
         }
-        Console.WriteLine("The " + (uninstall ? "uninstall" : "transacted install") + " has completed.");
+        Console.WriteLine(job + " finished");
         return 0;
     }
 }

@@ -37,7 +37,7 @@ namespace Microsoft.ManagementConsole
         protected virtual void OnAction(Action action, AsyncStatus status) { }
 
         /// <summary>Host: the user expands the node.</summary>
-        public void Expand() { OnExpand(new AsyncStatus()); }
+        public void DoExpand() { OnExpand(new AsyncStatus()); }
 
         /// <summary>Host: the user runs one of the node's actions.</summary>
         public void DoAction(Action action) { OnAction(action, new AsyncStatus()); }
