@@ -34,7 +34,7 @@ namespace System.Management
         {
             string host = path.TrimStart('\\').Split('\\')[0];
             if (host != "." && !host.Equals("localhost", StringComparison.OrdinalIgnoreCase) && !host.Equals(Environment.MachineName, StringComparison.OrdinalIgnoreCase))
-                throw new ManagementException("The RPC server is unavailable: " + host);
+                throw new ManagementException("Only this machine answers here, not " + host);
             IsConnected = true;
         }
 
