@@ -135,6 +135,9 @@ namespace Tests
             Assert.Equal(Unnamed, Local.getName(Unnamed, "dir"));
             // Type 3 asks the UNC host over WMI, which cannot read the descriptor here.
             Assert.Equal(Unnamed, new ResolveSID("pc", "pc", "localhost").getName(Unnamed, @"\\localhost\share\a"));
+            // A host that can't be reached is reported once, and the SID stays as it is.
+            List<string> shown = Dialogs.Answer(() => Assert.Equal(Unnamed, new ResolveSID("pc", "pc", "server").getName(Unnamed, @"\\server\share\a")));
+            Assert.StartsWith("Unable to connect to : server", Assert.Single(shown));
             Assert.Equal(@"\a\b", Local.appendDir(@"\\server\share\a\b".Split('\\')));
             Assert.Equal("", Local.appendDir(@"\\server\share".Split('\\')));
         }
@@ -157,6 +160,8 @@ namespace Tests
             Assert.Equal(groups, member.checkGroupMembers(@"pc\root"));
             Assert.Empty(member.whoIsMember("root"));
             Assert.Empty(member.checkGroupMembers("root"));
+            // A share on another host is not looked up in this machine's accounts.
+            Assert.Empty(new GroupMember("server", @"\\server\share").whoIsMember(@"server\root"));
         }
 
         [Fact]

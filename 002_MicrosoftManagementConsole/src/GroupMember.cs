@@ -33,10 +33,11 @@ namespace Microsoft.ManagementConsole{
 				
 				
 				if(!seen.Contains(Group)){	
-					// The results of queryUsersMemebers and queryGroupMemebers are combined; each
-					// caches its complete list, and where both find the name the first one's stays.
+					// The results of queryUsersMemebers and queryGroupMemebers are combined, and the
+					// combined list is what the cache keeps.
 					inRoot.AddRange(queryUsersMemebers(Group));
 					inRoot.AddRange(queryGroupMemebers(Group));
+					groupMapping[Group] = inRoot;
 				}else{
 					inRoot = getGroups(Group);
 				}
@@ -72,7 +73,7 @@ namespace Microsoft.ManagementConsole{
 							domain = machineDomain;			
 						}
 						else{
-							remote = false;	
+							remote = true;	
 							domain = temp[2];
 						}
 					}else{
@@ -153,6 +154,9 @@ namespace Microsoft.ManagementConsole{
 						groups.Add(g.Name);
 					}
 				}catch (Exception  ){}
+				grps.Dispose();
+				u.Dispose();
+				ctx.Dispose();
 				seen.Add(inGroup);
 				// Hashtable.Add throws on a key that is already present; the outer catch swallows
 				// that and still returns the groups found.
@@ -185,6 +189,9 @@ namespace Microsoft.ManagementConsole{
 					}	
 				}catch{
 				}
+				grps.Dispose();
+				Groups.Dispose();
+				ctx.Dispose();
 				// Cached once the list is complete.
 				seen.Add(inGroup);
 				groupMapping.Add(inGroup, retGroups);
@@ -239,6 +246,8 @@ namespace Microsoft.ManagementConsole{
 					}	
 				}catch{
 				}
+				Groups.Dispose();
+				ctx.Dispose();
 			}catch{}
 			return retGroups;
 		}

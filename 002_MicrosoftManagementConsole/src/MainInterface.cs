@@ -140,8 +140,9 @@ namespace Microsoft.ManagementConsole
                 // removable and optical drives are skipped.
                 if (driveObj.DriveType.ToString() == "Fixed" || driveObj.DriveType.ToString() == "Network")
                 {
-                    // Only allow NTFS formated drives to be added to the list
-                    if (driveObj.DriveFormat == "NTFS")
+                    // Only allow NTFS formated drives to be added to the list; a drive that is not
+                    // ready has no format to read and is passed over
+                    if (driveObj.IsReady && driveObj.DriveFormat == "NTFS")
                     {
                         ScopeNode tmpChildNode = new ExpandNode();
                         tmpChildNode.DisplayName = driveObj.Name;

@@ -76,6 +76,10 @@ public class ResolveSID{
 			// The scope is connected to the UNC host, while dir is converted from a share path
 			// into the path local to that host before querying it.
 			setManagementScope(unc);
+			// Without a connection to the host the raw SID is shown.
+			if(errorfound){
+				return inSid;
+			}
 			string[] s = utils.splitUNCString(dir);
 			// splitUNCString is expected to give at least four parts, with index 3 as the share
 			// name, e.g. "\\srv\data\a\b" gives share "data" and appendDir adds "\a\b".
@@ -97,8 +101,9 @@ public class ResolveSID{
 	}
 	
 	public string queryTrustee(string dir, string sid){
-		// Quotes are escaped because the path sits inside a single-quoted WMI object path key.
-		string safeDir = dir.Replace("'", "\\'");
+		// Backslashes and quotes are escaped because the path sits inside a single-quoted WMI object
+		// path key.
+		string safeDir = dir.Replace("\\", "\\\\").Replace("'", "\\'");
 		ManagementPath p = new ManagementPath("Win32_LogicalFileSecuritySetting.Path='" + safeDir + "'");
 		ObjectGetOptions opt = new ObjectGetOptions(null,System.TimeSpan.Zero,true);
 		using (ManagementObject ML = new ManagementObject(s, p, opt)) {
@@ -170,8 +175,8 @@ public class ResolveSID{
 		// Backslashes and quotes are escaped for the WQL string literal.
 		string safeShare = share.Replace("\\", "\\\\").Replace("'", "\\'");
 		ObjectQuery q = new ObjectQuery("SELECT * FROM Win32_Share where Name='"+safeShare+"'");		
-		ManagementObjectSearcher ms = new ManagementObjectSearcher(s,q);
-		ManagementObjectCollection moc = ms.Get();
+		using (ManagementObjectSearcher ms = new ManagementObjectSearcher(s,q))
+		using (ManagementObjectCollection moc = ms.Get()) {
 
 		  foreach (ManagementObject drive in moc) {
 			// Only the first matching share is used; an unknown share yields "" so the path is
@@ -179,6 +184,7 @@ public class ResolveSID{
 			return (string)drive["Path"];
 		   }
 		  return "";
+		}
 	}
 	public string appendDir(string[] s){
 		string append = "";

@@ -80,8 +80,8 @@ namespace Microsoft.ManagementConsole {
             String[] list = temp.Split('>');
 
             String Host = list[0];
-            Host.TrimStart();
-            Host.TrimEnd();
+            Host = Host.TrimStart();
+            Host = Host.TrimEnd();
 
             // A path containing a double backslash is treated as remote; splitting
             // "\\server\share" on '\' gives "", "", "server", ..., so index 2 is the host name.

@@ -20,7 +20,7 @@ namespace System.DirectoryServices.AccountManagement
         public PrincipalServerDownException(string message) : base(message) { }
     }
 
-    public class PrincipalContext
+    public class PrincipalContext : IDisposable
     {
         public PrincipalContext(ContextType contextType) : this(contextType, null) { }
 
@@ -29,6 +29,8 @@ namespace System.DirectoryServices.AccountManagement
             if (contextType == ContextType.Domain)
                 throw new PrincipalServerDownException("The server could not be contacted.");
         }
+
+        public void Dispose() { }
 
         // Each line of /etc/passwd or /etc/group, split at its colons.
         internal static IEnumerable<string[]> Entries(string file)
@@ -42,12 +44,17 @@ namespace System.DirectoryServices.AccountManagement
         }
     }
 
-    public abstract class Principal
+    public abstract class Principal : IDisposable
     {
         public string Name { get; protected set; }
+
+        public void Dispose() { }
     }
 
-    public class PrincipalSearchResult<T> : List<T> { }
+    public class PrincipalSearchResult<T> : List<T>, IDisposable
+    {
+        public void Dispose() { }
+    }
 
     public class PrincipalCollection : List<Principal> { }
 

@@ -126,9 +126,12 @@ namespace System.Management
         }
     }
 
-    public class ManagementObjectCollection : List<ManagementObject> { }
+    public class ManagementObjectCollection : List<ManagementObject>, IDisposable
+    {
+        public void Dispose() { }
+    }
 
-    public class ManagementObjectSearcher
+    public class ManagementObjectSearcher : IDisposable
     {
         private readonly ManagementScope scope;
         private readonly ObjectQuery query;
@@ -160,5 +163,7 @@ namespace System.Management
             }
             return found;
         }
+
+        public void Dispose() { }
     }
 }
