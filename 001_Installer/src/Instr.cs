@@ -47,6 +47,7 @@ namespace Installer
                     
                 }
                 _dllOutputStream.Close();
+                _dllInputStream.Close();
             }
             catch
             {
@@ -72,6 +73,7 @@ namespace Installer
                 // Blocks until the utility closes its output.
                 string command_result = proc.StandardOutput.ReadToEnd();
                 iFace.writeText(command_result);
+                proc.Dispose();
 
             }
             catch

@@ -74,7 +74,7 @@ namespace Installer {
                 MessageBox.Show("Error Writing Dll");
                 close.Visible = true;
             }
-            if (!inst.registerDll())
+            else if (!inst.registerDll())
             {
                 MessageBox.Show("Error Registering Dll");
                 close.Visible = false;

@@ -30,6 +30,7 @@ namespace Installer {
                 // piece.
                 string command_result = proc.StandardOutput.ReadToEnd();
                 iFace.writeText(command_result);
+                proc.Dispose();
             }
             catch {
                 // Only an exception yields false. The utility's own result reaches the user just
