@@ -38,9 +38,7 @@ namespace Microsoft.ManagementConsole {
          * @param toSplit - the string to split
          */
         public String[] splitUNCString(String toSplit) {
-            String temp = toSplit;
-            String[] PathList = temp.Split('\\');
-            return PathList;
+            return toSplit.Split('\\');
         }//splitUNCString(String toSplit)
 
         /*
@@ -172,8 +170,7 @@ namespace Microsoft.ManagementConsole {
             }//synchronize permission
 
             //return a string replaced with -
-            string returnValue = string.Join("-", (System.String[])attArray.ToArray(System.Type.GetType("System.String")));
-            return returnValue;
+            return string.Join("-", (System.String[])attArray.ToArray(System.Type.GetType("System.String")));
 
         }//havePermission()
 
@@ -185,8 +182,7 @@ namespace Microsoft.ManagementConsole {
             String returnGroup = "";
             if (inGroup != null) {
                 if (inGroup.IndexOf(@"\") > -1) {
-                    String temp = inGroup;
-                    String[] list = temp.Split('\\');
+                    String[] list = inGroup.Split('\\');
 
                     // Keeps only the part after the first '\', so "DOMAIN\Users" gives "Users".
                     returnGroup = list[1];

@@ -86,13 +86,13 @@ namespace Microsoft.ManagementConsole {
         /*
          * This method gets the underlying Directories from the directory that is passed in.
          * Only the directories directly below it are listed; any that cannot be read are skipped
-         * @param b- the Directory to expand the tree view from
+         * @param dir- the Directory to expand the tree view from
          */
-        public static List<string> GetDIRRecursive(string b) {
+        public static List<string> GetDIRRecursive(string dir) {
 
             List<string> dirList = new List<string>();            
             Stack<string> pending = new Stack<string>();
-            pending.Push(b);
+            pending.Push(dir);
 
             //while there are more branches
             while (pending.Count > 0) {
@@ -106,6 +106,6 @@ namespace Microsoft.ManagementConsole {
             }//while items
 
             return dirList; //return the directory list
-        }//GetDIRRecursive(string b)
+        }//GetDIRRecursive(string dir)
     }//class
 }//namespace

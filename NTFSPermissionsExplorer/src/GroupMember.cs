@@ -11,7 +11,7 @@ namespace Microsoft.ManagementConsole{
 	/// caches the results per group.
 	/// </summary>
 	public class GroupMember{
-		private ManagementScope s;
+		private ManagementScope scope;
 		public string comp;
 		public string domain;
 		private bool remote;
@@ -202,18 +202,18 @@ namespace Microsoft.ManagementConsole{
 		
 		private void setManagementScope(string comp){
 			try{
-				if(s != null){
-					if(!s.IsConnected){
+				if(scope != null){
+					if(!scope.IsConnected){
 						ConnectionOptions o = new ConnectionOptions();
 						o.Timeout = TimeSpan.FromSeconds(2);
-						s = new ManagementScope("\\\\" + comp + "\\root\\cimv2",o);
-						s.Connect();
+						scope = new ManagementScope("\\\\" + comp + "\\root\\cimv2",o);
+						scope.Connect();
 					}
 				}else{
 					ConnectionOptions o = new ConnectionOptions();
 						o.Timeout = TimeSpan.FromSeconds(2);
-						s = new ManagementScope("\\\\" + comp + "\\root\\cimv2",o);
-						s.Connect();
+						scope = new ManagementScope("\\\\" + comp + "\\root\\cimv2",o);
+						scope.Connect();
 				}
 			}catch(Exception ){
 				

@@ -107,30 +107,30 @@ namespace Microsoft.ManagementConsole {
             String[] PropagationList = Propagation.Split(',');
 
             //create a array of the string values
-            System.Collections.ArrayList attributes = new System.Collections.ArrayList();
-            attributes.AddRange(InheritanceList);
+            System.Collections.ArrayList flags = new System.Collections.ArrayList();
+            flags.AddRange(InheritanceList);
 
             //if the propagation is the empty value, do not add the vaue to the array
             if (Propagation != "None") {
-                attributes.AddRange(PropagationList);
+                flags.AddRange(PropagationList);
             }//if not none                        
 
             /*
              * If the n equates to only 1, determine the values that n is, and add the corresponding display name to the 
              * result node
              */
-            if (attributes.Count == 1) {
-                if (attributes.Contains("None")) {
+            if (flags.Count == 1) {
+                if (flags.Contains("None")) {
                     node.SubItemDisplayNames.Add("This Folder Only");
                 }//if none
 
-                if (MA.compareArrayList(attributes, MA.ThisFolderAndSubfolders)) {
+                if (MA.compareArrayList(flags, MA.ThisFolderAndSubfolders)) {
                     node.SubItemDisplayNames.Add("This Folder & Subfolders");
                 }//if 'containerinherit'
-                else if (MA.compareArrayList(attributes, MA.ThisFolderAndFiles)) {
+                else if (MA.compareArrayList(flags, MA.ThisFolderAndFiles)) {
                     node.SubItemDisplayNames.Add("This Folder & Files");
                 }//else if 'objectinherit'
-                else if (MA.compareArrayList(attributes, MA.ThisFolderOnly)) {
+                else if (MA.compareArrayList(flags, MA.ThisFolderOnly)) {
                     node.SubItemDisplayNames.Add("This Folder Only");
                 }//else if inherit
             }//if n==1
@@ -139,17 +139,17 @@ namespace Microsoft.ManagementConsole {
              * If the n equates to only 2, determine the values that n is, and add the corresponding display name to the 
              * result node
              */
-            if (attributes.Count == 2) {
-                if (MA.compareArrayList(attributes, MA.SubfoldersOnly)) {
+            if (flags.Count == 2) {
+                if (MA.compareArrayList(flags, MA.SubfoldersOnly)) {
                     node.SubItemDisplayNames.Add("Subfolder Only");
                 }//if 'first check'
-                else if (MA.compareArrayList(attributes, MA.ThisFolderAndSubfolders2)) {
+                else if (MA.compareArrayList(flags, MA.ThisFolderAndSubfolders2)) {
                     node.SubItemDisplayNames.Add("This Folder & Subfolders");
                 }//else if 'second check'
-                else if (MA.compareArrayList(attributes, MA.FilesOnly) || MA.compareArrayList(attributes, MA.FilesOnly2)) {
+                else if (MA.compareArrayList(flags, MA.FilesOnly) || MA.compareArrayList(flags, MA.FilesOnly2)) {
                     node.SubItemDisplayNames.Add("Files Only");
                 }//else if 'third check'
-                else if (MA.compareArrayList(attributes, MA.ThisFolderSubfolderAndFiles)) {
+                else if (MA.compareArrayList(flags, MA.ThisFolderSubfolderAndFiles)) {
                     node.SubItemDisplayNames.Add("This Folder, Subfolder & Files");
                 }//else if 'fourth check'
             }//if n==2 and thus contains 'objectinherit' and 'subfolderinherit
@@ -158,11 +158,11 @@ namespace Microsoft.ManagementConsole {
              * If the n equates to only 3, determine the values that n is, and add the corresponding display name to the 
              * result node
              */
-            if (attributes.Count == 3) {
-                if (MA.compareArrayList(attributes, MA.SubfolderAndFilesOnly)) {
+            if (flags.Count == 3) {
+                if (MA.compareArrayList(flags, MA.SubfolderAndFilesOnly)) {
                     node.SubItemDisplayNames.Add("Subfolders & Files Only");
                 }//if 'first check'
-                else if (MA.compareArrayList(attributes, MA.ThisFolderSubfolderAndFiles2)) {
+                else if (MA.compareArrayList(flags, MA.ThisFolderSubfolderAndFiles2)) {
                     node.SubItemDisplayNames.Add("This Folder, Subfolder & Files");
                 }//else if 'second check'
             }//if n==3 and thus contains values that equate to subfolder and files applied
@@ -171,7 +171,7 @@ namespace Microsoft.ManagementConsole {
              * For the case above 3 every value will match 'This Folder, Subfolder and Files'. Thus Only needs to be
              * a single method
              */
-            if (attributes.Count > 3) {
+            if (flags.Count > 3) {
                 node.SubItemDisplayNames.Add("This Folder, Subfolder & Files");
             }//if n>3             
         }//appliedTo(ResultNode node, FileSystemAccessRule ace)
@@ -259,8 +259,7 @@ namespace Microsoft.ManagementConsole {
                 // No standard level matched, so the Special column shows abbreviated rights such
                 // as "R-Rx-Ra-Rp-S".
                 if (!isAlreadySet) {
-                    String temp = utils.getAttribute(attArray);
-                    node.SubItemDisplayNames.Add(temp);
+                    node.SubItemDisplayNames.Add(utils.getAttribute(attArray));
                 }
             }//try
             catch (PermissionsException e) {

@@ -37,48 +37,46 @@ namespace Microsoft.ManagementConsole {
         public MatchingArrays() {
             // Each table holds flag names as produced by enum formatting; tests elsewhere pair
             // them with exact counts.
-            String[] list = {"FileReadData", "FileWriteData", "FileAppendData", "FileReadEA", "FileWriteEA",
+            String[] modify = {"FileReadData", "FileWriteData", "FileAppendData", "FileReadEA", "FileWriteEA",
                             "FileExecute", "FileReadAttributes", "FileWriteAttributes", "Delete", "ReadControl", "Synchronize"};
-            String[] readEx = { "FileReadData", "FileReadEA", "FileExecute", "FileReadAttributes", "ReadControl", "Synchronize"};
-            String[] r = {"FileReadData", "FileReadEA", "FileReadAttributes", "ReadControl", "Synchronize"};
-            String[] w = { "FileWriteData", "FileAppendData", "FileWriteEA", "FileWriteAttributes", "Synchronize" };
-            String[] genGX = { "GenericAll" };
-            String[] genG = { "GenericRead" };
-            String[] genW = { "GenericWrite" };
-            String[] genR = { "GenericRead", "GenericExecute" };
-            String[] genM = { "GenericRead", "GenericExecute", "GenericWrite" };
-            String[] ThisFolderSubfoldersX = { "ContainerInherit" };
-            String[] ThisFolderSubfolders = { "ContainerInherit", "Inherit" };
-            String[] SubfoldersFiles = { "ObjectInherit", "ContainerInherit", "InheritOnly" };
-            String[] SubfoldersConOnlyX = { "ContainerInherit", "InheritOnly" };
-            String[] FilesOnlyX = { "ObjectInherit", "InheritOnly" };
-            String[] FilesObj = { "ObjectInherit", "Inherit" };
-            String[] ThisFolderAndFilesArr = { "Inherit" };
-            String[] ThisFolderSubfolderAndFilesArr = { "ObjectInherit" };
-            String[] ThisFolderSubfolderAndFilesArrX = { "ObjectInherit", "ContainerInherit" };
-            String[] ThisFolderSubfolderAndFilesX = { "ObjectInherit", "ContainerInherit", "Inherit" };
+            String[] readExec = { "FileReadData", "FileReadEA", "FileExecute", "FileReadAttributes", "ReadControl", "Synchronize"};
+            String[] read = {"FileReadData", "FileReadEA", "FileReadAttributes", "ReadControl", "Synchronize"};
+            String[] write = { "FileWriteData", "FileAppendData", "FileWriteEA", "FileWriteAttributes", "Synchronize" };
+            String[] genericAll = { "GenericAll" };
+            String[] genericRead = { "GenericRead" };
+            String[] genericWrite = { "GenericWrite" };
+            String[] genericReadExec = { "GenericRead", "GenericExecute" };
+            String[] genericModify = { "GenericRead", "GenericExecute", "GenericWrite" };
+            String[] thisFolderAndSubfolders = { "ContainerInherit" };
+            String[] thisFolderAndSubfolders2 = { "ContainerInherit", "Inherit" };
+            String[] subfolderAndFilesOnly = { "ObjectInherit", "ContainerInherit", "InheritOnly" };
+            String[] subfoldersOnly = { "ContainerInherit", "InheritOnly" };
+            String[] filesOnly = { "ObjectInherit", "InheritOnly" };
+            String[] filesOnly2 = { "ObjectInherit", "Inherit" };
+            String[] thisFolderOnly = { "Inherit" };
+            String[] thisFolderAndFiles = { "ObjectInherit" };
+            String[] thisFolderSubfolderAndFiles = { "ObjectInherit", "ContainerInherit" };
+            String[] thisFolderSubfolderAndFiles2 = { "ObjectInherit", "ContainerInherit", "Inherit" };
 
-            ModifyArray = new ArrayList(list);
-            ReadExecArray = new ArrayList(readEx);
-            ReadArray = new ArrayList(r);
-            WriteArray = new ArrayList(w);
-            GenericAll = new ArrayList(genGX);
-            GenericRead = new ArrayList(genG);
-            GenericWrite = new ArrayList(genW);
-            GenericReadExec = new ArrayList(genR);
-            GenericModify = new ArrayList(genM);
-            // ThisFolderOnly and ThisFolderAndFiles hold swapped arrays; appliedTo relies on these
-            // values as they stand.
-            ThisFolderOnly = new ArrayList(ThisFolderAndFilesArr);
-            ThisFolderAndSubfolders = new ArrayList(ThisFolderSubfoldersX);
-            ThisFolderAndSubfolders2 = new ArrayList(ThisFolderSubfolders);
-            SubfolderAndFilesOnly = new ArrayList(SubfoldersFiles);
-            SubfoldersOnly = new ArrayList(SubfoldersConOnlyX);
-            FilesOnly = new ArrayList(FilesOnlyX);
-            FilesOnly2 = new ArrayList(FilesObj);
-            ThisFolderAndFiles = new ArrayList(ThisFolderSubfolderAndFilesArr);
-            ThisFolderSubfolderAndFiles = new ArrayList(ThisFolderSubfolderAndFilesArrX);
-            ThisFolderSubfolderAndFiles2 = new ArrayList(ThisFolderSubfolderAndFilesX);
+            ModifyArray = new ArrayList(modify);
+            ReadExecArray = new ArrayList(readExec);
+            ReadArray = new ArrayList(read);
+            WriteArray = new ArrayList(write);
+            GenericAll = new ArrayList(genericAll);
+            GenericRead = new ArrayList(genericRead);
+            GenericWrite = new ArrayList(genericWrite);
+            GenericReadExec = new ArrayList(genericReadExec);
+            GenericModify = new ArrayList(genericModify);
+            ThisFolderOnly = new ArrayList(thisFolderOnly);
+            ThisFolderAndSubfolders = new ArrayList(thisFolderAndSubfolders);
+            ThisFolderAndSubfolders2 = new ArrayList(thisFolderAndSubfolders2);
+            SubfolderAndFilesOnly = new ArrayList(subfolderAndFilesOnly);
+            SubfoldersOnly = new ArrayList(subfoldersOnly);
+            FilesOnly = new ArrayList(filesOnly);
+            FilesOnly2 = new ArrayList(filesOnly2);
+            ThisFolderAndFiles = new ArrayList(thisFolderAndFiles);
+            ThisFolderSubfolderAndFiles = new ArrayList(thisFolderSubfolderAndFiles);
+            ThisFolderSubfolderAndFiles2 = new ArrayList(thisFolderSubfolderAndFiles2);
         }//initialization
 
         /*

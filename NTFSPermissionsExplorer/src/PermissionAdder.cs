@@ -33,52 +33,52 @@ namespace Microsoft.ManagementConsole
             // Enum.Format with "g" on a [Flags] enum gives comma-separated names, for example
             // 0x00000021 gives "FileReadData, FileExecute"; spaces are stripped so Split yields
             // bare names.
-            uint Deny = (uint)Ace.FileSystemRights;
-            string DenyMask = Enum.Format(typeof(Mask), Deny, "g");
-            DenyMask = DenyMask.Replace(" ", "");
+            uint aceRights = (uint)Ace.FileSystemRights;
+            string aceMask = Enum.Format(typeof(Mask), aceRights, "g");
+            aceMask = aceMask.Replace(" ", "");
             // convert the string mask in to a arraylist
-            string[] b = DenyMask.Split(',');
-            ArrayList bArray = new ArrayList();
-            bArray.AddRange(b);
-            addToArrayList(bArray);
+            string[] aceNames = aceMask.Split(',');
+            ArrayList aceNameList = new ArrayList();
+            aceNameList.AddRange(aceNames);
+            addToArrayList(aceNameList);
 
-            foreach (FileSystemAccessRule Denace in ACL)
+            foreach (FileSystemAccessRule rule in ACL)
             {
-                // bArray is still empty here after its names were merged, so clearing it has no
-                // effect on the result.
-                bArray.Clear();
+                // aceNameList's names are already merged, so clearing it has no effect on the
+                // result.
+                aceNameList.Clear();
                 string Group = "";
                 string sid = "";
                 try
                 {
                     // this function inturn looks up a hashtable which might in turn
                     // use a domain or machine depending on the reference of the computer
-                    sid = rSID.checkHash(Denace.IdentityReference.Value, dir);
+                    sid = rSID.checkHash(rule.IdentityReference.Value, dir);
                     Group = utils.returnGroup(sid);
                 }
                 catch
                 {
-                    Group = Denace.IdentityReference.Value;
+                    Group = rule.IdentityReference.Value;
                 }
 
                 // A rule applies if its group is among the user's groups, it names the same
                 // identity as Ace, or its resolved SID equals name.
                 if (Groups.Contains(Group) ||
-                    Ace.IdentityReference.Value == Denace.IdentityReference.Value || sid == name)
+                    Ace.IdentityReference.Value == rule.IdentityReference.Value || sid == name)
                 {
-                    uint All = (uint)Denace.FileSystemRights;
-                    string AllMask = Enum.Format(typeof(Mask), All, "g");
-                    AllMask = AllMask.Replace(" ", "");
-                    string[] ba = AllMask.Split(',');
-                    ArrayList baArray = new ArrayList();
-                    baArray.AddRange(ba);
-                    if (Denace.AccessControlType.ToString() == "Allow")
+                    uint ruleRights = (uint)rule.FileSystemRights;
+                    string ruleMask = Enum.Format(typeof(Mask), ruleRights, "g");
+                    ruleMask = ruleMask.Replace(" ", "");
+                    string[] ruleNames = ruleMask.Split(',');
+                    ArrayList ruleNameList = new ArrayList();
+                    ruleNameList.AddRange(ruleNames);
+                    if (rule.AccessControlType.ToString() == "Allow")
                     {
-                        addToArrayList(baArray);
+                        addToArrayList(ruleNameList);
                     }
                     else
                     {
-                        permissionsToRemove.AddRange(ba);
+                        permissionsToRemove.AddRange(ruleNames);
                     }
                 }
             }

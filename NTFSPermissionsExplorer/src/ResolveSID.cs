@@ -16,7 +16,7 @@ public class ResolveSID{
 	public string comp;
 	public string domain;
 	bool errorfound;
-	private ManagementScope s;
+	private ManagementScope scope;
 	CommonUtils utils = new CommonUtils();
 	
 	
@@ -48,15 +48,13 @@ public class ResolveSID{
 	
 	
 	public string getName(string inSid, string dir){
-		string simple;
 		bool error = false;
 		// For types 1 and 2 a SID that cannot be translated is returned as it is.
 		if(typeUsed == 1 || typeUsed == 2){
 			try{
 				SecurityIdentifier sid = new SecurityIdentifier(inSid);
 				NTAccount ntAccount = (NTAccount)sid.Translate(typeof(NTAccount));
-				simple = ntAccount.Value.ToString();
-				return simple;
+				return ntAccount.Value;
 			}catch{
 				return inSid;
 			}
@@ -67,7 +65,7 @@ public class ResolveSID{
 			if(ntAccount== null){
 				error = true;
 			}else{
-				return ntAccount.Value.ToString();
+				return ntAccount.Value;
 			}
 		}catch{
 			error = true;
@@ -80,12 +78,12 @@ public class ResolveSID{
 			if(errorfound){
 				return inSid;
 			}
-			string[] s = utils.splitUNCString(dir);
+			string[] parts = utils.splitUNCString(dir);
 			// splitUNCString is expected to give at least four parts, with index 3 as the share
 			// name, e.g. "\\srv\data\a\b" gives share "data" and appendDir adds "\a\b".
-			string share = s[3];
+			string share = parts[3];
 			dir = getShareLogicalDir(share);
-			dir += appendDir(s);
+			dir += appendDir(parts);
 			dir= dir.TrimEnd('\\');
 			string user = queryTrustee(dir, inSid);
 			// An empty result means WMI could not answer, so the raw SID is shown instead.
@@ -106,7 +104,7 @@ public class ResolveSID{
 		string safeDir = dir.Replace("\\", "\\\\").Replace("'", "\\'");
 		ManagementPath p = new ManagementPath("Win32_LogicalFileSecuritySetting.Path='" + safeDir + "'");
 		ObjectGetOptions opt = new ObjectGetOptions(null,System.TimeSpan.Zero,true);
-		using (ManagementObject ML = new ManagementObject(s, p, opt)) {
+		using (ManagementObject ML = new ManagementObject(scope, p, opt)) {
 			try{
 				ManagementBaseObject outParams =ML.InvokeMethod("GetSecurityDescriptor",null,null);
 				
@@ -157,12 +155,12 @@ public class ResolveSID{
 			// After one failed connect, errorfound blocks every later attempt, so the message box
 			// is shown at most once per instance.
 			if(!errorfound){
-				if(s == null || !s.IsConnected){
+				if(scope == null || !scope.IsConnected){
 					
 					ConnectionOptions o = new ConnectionOptions();
 					o.Timeout = System.TimeSpan.FromSeconds(2);
-					s = new ManagementScope("\\\\" + comp + "\\root\\cimv2",o);
-					s.Connect();
+					scope = new ManagementScope("\\\\" + comp + "\\root\\cimv2",o);
+					scope.Connect();
 				}
 			}
 		}catch(Exception ){
@@ -175,7 +173,7 @@ public class ResolveSID{
 		// Backslashes and quotes are escaped for the WQL string literal.
 		string safeShare = share.Replace("\\", "\\\\").Replace("'", "\\'");
 		ObjectQuery q = new ObjectQuery("SELECT * FROM Win32_Share where Name='"+safeShare+"'");		
-		using (ManagementObjectSearcher ms = new ManagementObjectSearcher(s,q))
+		using (ManagementObjectSearcher ms = new ManagementObjectSearcher(scope,q))
 		using (ManagementObjectCollection moc = ms.Get()) {
 
 		  foreach (ManagementObject drive in moc) {
@@ -186,11 +184,11 @@ public class ResolveSID{
 		  return "";
 		}
 	}
-	public string appendDir(string[] s){
+	public string appendDir(string[] parts){
 		string append = "";
-		if(s.Length > 4){
-			for(int i = 4; i <s.Length; i++ ){
-				append = append + "\\"+ s[i];
+		if(parts.Length > 4){
+			for(int i = 4; i <parts.Length; i++ ){
+				append = append + "\\"+ parts[i];
 			}
 		}
 		return append;

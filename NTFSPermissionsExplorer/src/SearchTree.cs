@@ -27,7 +27,7 @@ namespace Microsoft.ManagementConsole {
         private WaitDialog wait;
         private Thread waitThread;
         private bool waiting;
-        private bool type;
+        private bool filtered;
         public PermissionAdder pAdd = new PermissionAdder();
         private CommonUtils utils = new CommonUtils();
         private String comp;
@@ -44,7 +44,7 @@ namespace Microsoft.ManagementConsole {
 
             // The scope node's Tag holds the user or group whose rights are listed; it is compared
             // against each ACE identity in processACL.
-            name = (string)((Node)base.ScopeNode).Tag;
+            name = (string)base.ScopeNode.Tag;
 
             base.OnInitialize(status);
 
@@ -65,7 +65,7 @@ namespace Microsoft.ManagementConsole {
             base.Mode = MmcListViewMode.Report;
 
             //Set the host values
-            setHost(((Node)base.ScopeNode).DisplayName);
+            setHost(base.ScopeNode.DisplayName);
 
             //Start the refresh process, set any changes to column
             Refresh(true);
@@ -73,11 +73,9 @@ namespace Microsoft.ManagementConsole {
         
         //Sets the host of the Comuter been explored
         private void setHost(String inHost) {
-            String temp = inHost;
-
             // The display name may carry extra text after '>'; only the part before it is the
             // path.
-            String[] list = temp.Split('>');
+            String[] list = inHost.Split('>');
 
             String Host = list[0];
             Host = Host.TrimStart();
@@ -100,12 +98,12 @@ namespace Microsoft.ManagementConsole {
         /*
          * The method that will start the refresh process
          */
-        public void Refresh(bool t) {
+        public void Refresh(bool filtered) {
             //remove any nodes that already exist
             base.ResultNodes.Clear();
             // True hides folders whose ACL matches the parent's (see getACL); false lists every
             // folder.
-            type = t;
+            this.filtered = filtered;
 
             /*
              * This is the portion of the method that handles the wait dialog. It will display the wait dialog and 
@@ -124,16 +122,13 @@ namespace Microsoft.ManagementConsole {
                 // running here.
                 waitThread = new Thread(new ThreadStart(this.showDialog));
                 waitThread.Start();
-                //get the dir name from display
-                String temp = ((Node)base.ScopeNode).DisplayName;
-
-                //split for splitting the extended display name
-                String[] ComputerDetailList = temp.Split('>');
+                //get the dir name from display, split for splitting the extended display name
+                String[] displayNameParts = base.ScopeNode.DisplayName.Split('>');
                 // Membership is fetched once per refresh and reused for every folder in
                 // processACL.
                 MemberOf = gMemeber.checkGroupMembers(name);
 
-                String dirName = ComputerDetailList[0];
+                String dirName = displayNameParts[0];
                 dirName = dirName.Trim();
                 
                 //find the ACL information
@@ -232,7 +227,7 @@ namespace Microsoft.ManagementConsole {
                 // every entry is inherited.
                 if (waiting) {
                     //read the acl tag
-                    if (type) {
+                    if (filtered) {
                         //is the directory information the same as the parent
                         if (!utils.compareACLInfo(dir, parent)) {
                             //process the permissions
@@ -274,26 +269,26 @@ namespace Microsoft.ManagementConsole {
                     string identityGroup = rSID.checkHash(ace.IdentityReference.Value, dir);
                     
                     gMemeber.domain = utils.getDomainName().ToLower().Trim();
-                    System.Collections.ArrayList temp = gMemeber.whoIsMember(identityGroup);
+                    System.Collections.ArrayList identityMembers = gMemeber.whoIsMember(identityGroup);
 
                     // Matches when the account is directly named, is in a group named by the ACE,
                     // or the ACE identity's members include the account.
-                    if (MemberOf.Contains(utils.returnGroup(identityGroup)) || name == identityGroup || temp.Contains(utils.returnGroup(name))) {
+                    if (MemberOf.Contains(utils.returnGroup(identityGroup)) || name == identityGroup || identityMembers.Contains(utils.returnGroup(name))) {
                         //match host against group
 
                         System.Collections.ArrayList attributes = pAdd.addPermissions(rACL.acl, MemberOf, ace, rSID, dir, name);
 
                         //call group node with the following information // host permissions
-                        ResultNode Special = new GroupNode(ace, dir, rSID, attributes);
+                        ResultNode row = new GroupNode(ace, dir, rSID, attributes);
                         // GroupNode adds Allowed/Denied and the applied-to text first; removing
                         // index 0 twice drops both so the six permission columns line up.
-                        Special.SubItemDisplayNames.RemoveAt(0);
-                        Special.SubItemDisplayNames.RemoveAt(0);
-                        Special.DisplayName = dir;
-                        Special.ImageIndex = 3;
+                        row.SubItemDisplayNames.RemoveAt(0);
+                        row.SubItemDisplayNames.RemoveAt(0);
+                        row.DisplayName = dir;
+                        row.ImageIndex = 3;
 
                         //add the information into the result list
-                        this.ResultNodes.Add(Special);
+                        this.ResultNodes.Add(row);
                         // Only the first matching ACE produces a row; later ACEs for the same
                         // folder are not shown.
                         break; // found object to display so stop looking
@@ -325,7 +320,7 @@ namespace Microsoft.ManagementConsole {
          
          */
         protected override void OnAction(Action action, AsyncStatus status) {
-            switch ((string)((ActionsPaneItem)action).Tag) {
+            switch ((string)action.Tag) {
                 case "Refresh": {
                         Refresh(true);
                         break;
@@ -351,7 +346,7 @@ namespace Microsoft.ManagementConsole {
         }//OnSelectionChanged
 
         protected override void OnSelectionAction(Action action, AsyncStatus status) {
-            switch ((string)((ActionsPaneItem)action).Tag) {
+            switch ((string)action.Tag) {
                 case "OpenDir": {
                         openDIR();
                         break;
