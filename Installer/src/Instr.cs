@@ -34,9 +34,8 @@ namespace Installer
                 _dllInputStream = new BinaryReader(_assembly.GetManifestResourceStream("Installer.NTFSPermissionsExplorer.dll"));
                 // FileMode.Create truncates an existing copy, so a reinstall overwrites it.
                 // Writing here needs the admin rights checked at form load.
-                FileStream _dllOutputStream = File.Open(Environment.GetFolderPath(Environment.SpecialFolder.System).ToString() + "\\NTFSPermissionsExplorer.dll", FileMode.Create, FileAccess.Write);
+                FileStream _dllOutputStream = File.Open(Environment.GetFolderPath(Environment.SpecialFolder.System) + "\\NTFSPermissionsExplorer.dll", FileMode.Create, FileAccess.Write);
 
-                StreamWriter oStreamWriter = new StreamWriter(_dllOutputStream);
                 long iFileLength = _dllInputStream.BaseStream.Length;
                 // Copies one byte at a time up to the resource length. An empty resource gives an
                 // empty file.
@@ -63,7 +62,7 @@ namespace Installer
             try
             {
                 // Same path as WriteFile. Without /uninstall the utility installs.
-                ProcessStartInfo info = new ProcessStartInfo("cmd", "/c c:\\WINDOWS\\Microsoft.NET\\Framework64\\v2.0.50727\\InstallUtil.exe " + Environment.GetFolderPath(Environment.SpecialFolder.System).ToString() + "\\NTFSPermissionsExplorer.dll ");
+                ProcessStartInfo info = new ProcessStartInfo("cmd", "/c c:\\WINDOWS\\Microsoft.NET\\Framework64\\v2.0.50727\\InstallUtil.exe " + Environment.GetFolderPath(Environment.SpecialFolder.System) + "\\NTFSPermissionsExplorer.dll ");
                 info.RedirectStandardOutput = true;
                 info.UseShellExecute = false;
                 info.CreateNoWindow = true;

@@ -19,7 +19,7 @@ namespace Installer {
             try {
                 // Runs the install utility through cmd with /uninstall on the copy in the system
                 // folder, the same path Instr.WriteFile writes to.
-                ProcessStartInfo info = new ProcessStartInfo("cmd", "/c c:\\WINDOWS\\Microsoft.NET\\Framework64\\v2.0.50727\\InstallUtil.exe " + Environment.GetFolderPath(Environment.SpecialFolder.System).ToString() + "\\NTFSPermissionsExplorer.dll /uninstall");
+                ProcessStartInfo info = new ProcessStartInfo("cmd", "/c c:\\WINDOWS\\Microsoft.NET\\Framework64\\v2.0.50727\\InstallUtil.exe " + Environment.GetFolderPath(Environment.SpecialFolder.System) + "\\NTFSPermissionsExplorer.dll /uninstall");
                 info.RedirectStandardOutput = true;
                 info.UseShellExecute = false;
                 info.CreateNoWindow = true;
@@ -43,7 +43,7 @@ namespace Installer {
         public void removeFiles()
         {
             // Deletes the copy that Instr.WriteFile wrote into the system folder.
-            File.Delete(Environment.GetFolderPath(Environment.SpecialFolder.System).ToString() + "\\NTFSPermissionsExplorer.dll");
+            File.Delete(Environment.GetFolderPath(Environment.SpecialFolder.System) + "\\NTFSPermissionsExplorer.dll");
         }
     }
 }
